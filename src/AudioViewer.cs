@@ -37,6 +37,7 @@ namespace Renvizo.Audio.Design
         public const string FrontSource = @"Front";
 
         private IProductProvider productProvider;
+        private ProductInstanceCollection productInstances;
         private AudioPrintDocument printDocument;
         private bool monochromePrinting;
 
@@ -230,10 +231,14 @@ namespace Renvizo.Audio.Design
             this.Snaps.Add(snapToPath);
 
             ISnap snapToConnection = new SnapToConnection();
-            // Connection snapping is the only snap enabled from the start; the others are toggled
+            // Connection and module-target snapping are on from the start; the others are toggled
             // by their commands.
             snapToConnection.Enabled = true;
             this.Snaps.Add(snapToConnection);
+
+            ISnap snapToModuleTarget = new SnapToModuleTarget();
+            snapToModuleTarget.Enabled = true;
+            this.Snaps.Add(snapToModuleTarget);
 
             DragDropHandlers.Add(new ProductDragDropHandler(this, productProvider));
             DragDropHandlers.Add(new ProductInstanceDragDropHandler(this, productProvider));
@@ -1350,6 +1355,30 @@ namespace Renvizo.Audio.Design
             set { productProvider = value; }
         }
 
+        /// <summary>
+        /// The project's product instances, handed in by the caller: adding or removing one adds or
+        /// removes its symbol.
+        /// </summary>
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public ProductInstanceCollection ProductInstances
+        {
+            get { return productInstances; }
+            set
+            {
+                if (productInstances != null)
+                {
+                    productInstances.ProductInstanceAdded -= ProductInstances_ProductInstanceAdded;
+                    productInstances.ProductInstanceRemoved -= ProductInstances_ProductInstanceRemoved;
+                }
+                productInstances = value;
+                if (productInstances != null)
+                {
+                    productInstances.ProductInstanceAdded += ProductInstances_ProductInstanceAdded;
+                    productInstances.ProductInstanceRemoved += ProductInstances_ProductInstanceRemoved;
+                }
+            }
+        }
+
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public Renvizo.Project.Environment Environment
         {
@@ -1786,14 +1815,14 @@ namespace Renvizo.Audio.Design
 
         private bool IsSymbolTextHeightValue(string value)
         {
-            // Only an exact match of the "_Symbol Text Height" attribute on the root collection
+            // Only an exact match of the "_NewSymbolTextHeightMode" attribute on the root collection
             // counts; a missing view or attribute gives false.
             return (!string.IsNullOrEmpty(value)                                                                // sanity check
                 && AudioView != null
                 && AudioView.DrawObjects != null
                 && AudioView.DrawObjects.ExtraDataCollection != null
-                && AudioView.DrawObjects.ExtraDataCollection.Contains("_Symbol Text Height") == true      // target attribute exists
-                && value.Equals(AudioView.DrawObjects.ExtraDataCollection["_Symbol Text Height"].Value as string)     // target attribute value matches expected value
+                && AudioView.DrawObjects.ExtraDataCollection.Contains("_NewSymbolTextHeightMode") == true      // target attribute exists
+                && value.Equals(AudioView.DrawObjects.ExtraDataCollection["_NewSymbolTextHeightMode"].Value as string)     // target attribute value matches expected value
                 );
             }
 
@@ -2255,7 +2284,7 @@ namespace Renvizo.Audio.Design
                     return true;
                 }
             }
-            return true;
+            return false;
         }
 
         public static bool FindRackUPoints(SortedDictionary<float, List<float>> targets, out float x, out float y, out int count)
