@@ -7,6 +7,12 @@ namespace Renvizo.Design
     {
         private readonly Dictionary<string, UICommand> commands = new Dictionary<string, UICommand>();
 
+        /// <summary>Gets the names of the commands, in no set order.</summary>
+        public IEnumerable<string> Names
+        {
+            get { return this.commands.Keys; }
+        }
+
         public void Add(string name, UICommandHandler handler)
         {
             this.commands[name] = new UICommand(name, handler);
