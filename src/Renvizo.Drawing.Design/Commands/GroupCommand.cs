@@ -15,6 +15,7 @@ namespace Renvizo.Drawing.Design.Commands
         private readonly List<DrawObject> drawObjects;
         private readonly List<int> indexes = new List<int>();
         private readonly Dictionary<DrawObject, Matrix2d> matrices = new Dictionary<DrawObject, Matrix2d>();
+        private readonly Dictionary<DrawObject, List<DrawObject>> members = new Dictionary<DrawObject, List<DrawObject>>();
         private DrawObjectCollection collection;
 
         public GroupCommand(Viewer viewer, SelectionCollection selection, bool group)
@@ -60,7 +61,7 @@ namespace Renvizo.Drawing.Design.Commands
                 for (int i = this.drawObjects.Count - 1; i >= 0; i--)
                 {
                     DrawObjectCollection group = (DrawObjectCollection)this.drawObjects[i];
-                    foreach (DrawObject child in new List<DrawObject>(group))
+                    foreach (DrawObject child in this.members[group])
                     {
                         root.Remove(child);
                         child.SetMatrix(this.matrices[child]);
@@ -72,6 +73,7 @@ namespace Renvizo.Drawing.Design.Commands
             }
             this.indexes.Clear();
             this.matrices.Clear();
+            this.members.Clear();
         }
 
         private void Group()
@@ -101,7 +103,8 @@ namespace Renvizo.Drawing.Design.Commands
             this.indexes.Add(index);
             root.Remove(group);
             Matrix2d groupMatrix = group.GetMatrix();
-            foreach (DrawObject child in new List<DrawObject>(group))
+            this.members[group] = new List<DrawObject>(group);
+            foreach (DrawObject child in this.members[group])
             {
                 this.matrices[child] = child.GetMatrix();
                 group.Remove(child);
