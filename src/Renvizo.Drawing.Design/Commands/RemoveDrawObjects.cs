@@ -3,7 +3,7 @@ using Renvizo.Design;
 
 namespace Renvizo.Drawing.Design.Commands
 {
-    /// <summary>Removes the objects selected when the command was made; undo puts them back in place.</summary>
+    /// <summary>Removes the objects selected when the command was made; undo puts them back in their places then.</summary>
     public class RemoveDrawObjects : Command
     {
         private readonly Viewer viewer;
@@ -15,29 +15,32 @@ namespace Renvizo.Drawing.Design.Commands
         {
             this.viewer = viewer;
             this.drawObjects = new List<DrawObject>(selection);
+            // The places are taken now, in drawing order, since a handler may take an object off
+            // before Do runs (AudioViewer's Delete announces removed product instances first).
+            this.drawObjects.Sort((first, second) => IndexOf(first).CompareTo(IndexOf(second)));
+            foreach (DrawObject drawObject in this.drawObjects)
+            {
+                this.parents.Add(drawObject.Parent as DrawObjectCollection);
+                this.indexes.Add(IndexOf(drawObject));
+            }
         }
 
         public override void Do()
         {
-            this.parents.Clear();
-            this.indexes.Clear();
-            foreach (DrawObject drawObject in this.drawObjects)
+            for (int i = 0; i < this.drawObjects.Count; i++)
             {
-                DrawObjectCollection parent = drawObject.Parent as DrawObjectCollection;
-                this.parents.Add(parent);
-                this.indexes.Add(parent == null ? -1 : parent.IndexOf(drawObject));
-                if (parent != null)
+                if (this.parents[i] != null)
                 {
-                    parent.Remove(drawObject);
+                    this.parents[i].Remove(this.drawObjects[i]);
                 }
-                this.viewer.View.Selection.Remove(drawObject);
+                this.viewer.View.Selection.Remove(this.drawObjects[i]);
             }
             this.viewer.Invalidate();
         }
 
         public override void Undo()
         {
-            for (int i = this.drawObjects.Count - 1; i >= 0; i--)
+            for (int i = 0; i < this.drawObjects.Count; i++)
             {
                 if (this.parents[i] != null)
                 {
@@ -45,6 +48,12 @@ namespace Renvizo.Drawing.Design.Commands
                 }
             }
             this.viewer.Invalidate();
+        }
+
+        private static int IndexOf(DrawObject drawObject)
+        {
+            DrawObjectCollection parent = drawObject.Parent as DrawObjectCollection;
+            return parent == null ? -1 : parent.IndexOf(drawObject);
         }
     }
 }
