@@ -33,14 +33,14 @@ namespace Renvizo.Drawing
             return RectangleF.FromLTRB(left, top, right, bottom);
         }
 
-        /// <summary>The union of two rectangles, where an empty one adds nothing.</summary>
+        /// <summary>The union of two rectangles, where RectangleF.Empty adds nothing (a flat one, such as a line's, does).</summary>
         public static RectangleF Union(RectangleF first, RectangleF second)
         {
-            if (first.IsEmpty && first.Location.IsEmpty)
+            if (first == RectangleF.Empty)
             {
                 return second;
             }
-            if (second.IsEmpty && second.Location.IsEmpty)
+            if (second == RectangleF.Empty)
             {
                 return first;
             }
