@@ -1,9 +1,10 @@
 #!/usr/bin/env bash
 # Installs what a new machine lacks to build, test and start the library (Debian's Mono,
-# Xvfb, and CUPS with the cups-pdf printer), starts CUPS and adds the PDF printer queue.
+# Xvfb, CUPS with the cups-pdf printer, and poppler-utils whose pdftotext the print test reads
+# the printed PDF with), starts CUPS and adds the PDF printer queue.
 set -euo pipefail
 missing=""
-for package in mono-complete xvfb xauth cups printer-driver-cups-pdf; do
+for package in mono-complete xvfb xauth cups printer-driver-cups-pdf poppler-utils; do
     dpkg -s "$package" >/dev/null 2>&1 || missing="$missing $package"
 done
 if [ -n "$missing" ]; then
