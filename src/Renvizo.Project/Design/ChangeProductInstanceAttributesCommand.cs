@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Renvizo.Design;
+using Renvizo.Drawing.Design.Commands;
 
 namespace Renvizo.Project.Design
 {
@@ -7,41 +8,27 @@ namespace Renvizo.Project.Design
     public class ChangeProductInstanceAttributesCommand : Command
     {
         private readonly AttributeCollection target;
-        private readonly List<Attribute> attributes = new List<Attribute>();
-        private readonly List<Attribute> oldAttributes = new List<Attribute>();
+        private readonly List<Attribute> attributes;
+        private readonly List<Attribute> oldAttributes;
 
         public ChangeProductInstanceAttributesCommand(ProductInstance productInstance, AttributeCollection attributes, IProjectService projectService)
         {
             this.ProductInstance = productInstance;
             this.target = projectService.GetInstanceAttributes(productInstance.Guid);
-            Copy(attributes, this.attributes);
-            Copy(this.target, this.oldAttributes);
+            this.attributes = ChangeDrawObjectAttributesCommand.Copy(attributes);
+            this.oldAttributes = ChangeDrawObjectAttributesCommand.Copy(this.target);
         }
 
         public ProductInstance ProductInstance { get; private set; }
 
         public override void Do()
         {
-            this.Set(this.attributes);
+            ChangeDrawObjectAttributesCommand.Set(this.target, this.attributes);
         }
 
         public override void Undo()
         {
-            this.Set(this.oldAttributes);
-        }
-
-        private void Set(List<Attribute> attributes)
-        {
-            this.target.Clear();
-            attributes.ForEach(attribute => this.target.Add(new Attribute(attribute.Name, attribute.Value)));
-        }
-
-        private static void Copy(IEnumerable<Attribute> attributes, List<Attribute> copy)
-        {
-            foreach (Attribute attribute in attributes)
-            {
-                copy.Add(new Attribute(attribute.Name, attribute.Value));
-            }
+            ChangeDrawObjectAttributesCommand.Set(this.target, this.oldAttributes);
         }
     }
 }
