@@ -305,7 +305,7 @@ namespace Renvizo.Drawing.Design
                 this.Invalidate();
                 return;
             }
-            this.Invalidate(Rectangle.Round(rectangle));
+            base.Invalidate(Rectangle.Round(rectangle));
         }
 
         /// <summary>The device rectangle covering the selection and its marks.</summary>
