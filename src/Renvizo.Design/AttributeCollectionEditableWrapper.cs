@@ -205,13 +205,16 @@ namespace Renvizo.Design
             }
         }
 
-        /// <summary>An attribute's value as a property of its own.</summary>
+        /// <summary>
+        /// An attribute's value as a property of its own. Its edits are recorded through
+        /// PropertyChanged, so the grid records no property command of its own for them.
+        /// </summary>
         private class AttributePropertyDescriptor : PropertyDescriptor
         {
             private readonly AttributeEditableWrapper item;
 
             public AttributePropertyDescriptor(AttributeEditableWrapper item)
-                : base(item.Name, new System.Attribute[] { new CategoryAttribute("Attributes") })
+                : base(item.Name, new System.Attribute[] { new CategoryAttribute("Attributes"), new SuppressPropertyValueChangedCommandAttribute(true) })
             {
                 this.item = item;
             }
