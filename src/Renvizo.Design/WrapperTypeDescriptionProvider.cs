@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Drawing.Design;
 
 namespace Renvizo.Design
 {
@@ -102,7 +103,8 @@ namespace Renvizo.Design
 
             public override object GetEditor(Type editorBaseType)
             {
-                return this.inner.GetEditor(editorBaseType);
+                object editor = this.inner.GetEditor(editorBaseType);
+                return editor is UITypeEditor ? new ForwardingEditor((UITypeEditor)editor) : editor;
             }
 
             public override bool CanResetValue(object component)
@@ -133,6 +135,70 @@ namespace Renvizo.Design
             private static object Resolve(object component)
             {
                 return TypeDescriptionProviderHelper.GetAssociation(component) ?? component;
+            }
+        }
+
+        /// <summary>
+        /// Runs a wrapper property's editor with the wrapper as the context's instance, as it
+        /// would be if the wrapper itself were selected (Mono's grid gives the wrapped object).
+        /// </summary>
+        private class ForwardingEditor : UITypeEditor
+        {
+            private readonly UITypeEditor inner;
+
+            public ForwardingEditor(UITypeEditor inner)
+            {
+                this.inner = inner;
+            }
+
+            public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+            {
+                return this.inner.GetEditStyle(context);
+            }
+
+            public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+            {
+                return this.inner.EditValue(context == null ? null : new WrapperContext(context), provider, value);
+            }
+        }
+
+        private class WrapperContext : ITypeDescriptorContext
+        {
+            private readonly ITypeDescriptorContext context;
+
+            public WrapperContext(ITypeDescriptorContext context)
+            {
+                this.context = context;
+            }
+
+            public IContainer Container
+            {
+                get { return this.context.Container; }
+            }
+
+            public object Instance
+            {
+                get { return TypeDescriptionProviderHelper.GetAssociation(this.context.Instance) ?? this.context.Instance; }
+            }
+
+            public PropertyDescriptor PropertyDescriptor
+            {
+                get { return this.context.PropertyDescriptor; }
+            }
+
+            public void OnComponentChanged()
+            {
+                this.context.OnComponentChanged();
+            }
+
+            public bool OnComponentChanging()
+            {
+                return this.context.OnComponentChanging();
+            }
+
+            public object GetService(Type serviceType)
+            {
+                return this.context.GetService(serviceType);
             }
         }
     }
