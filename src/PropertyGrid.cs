@@ -350,6 +350,9 @@ namespace Renvizo.Audio.Design
 					// so rows apply to every selected type.
 					if (bMixedType && objects.Count > 1)
 					{
+						// Mono's setter ignores a new filter while the old one is null (as ClearSelectedObjects
+						// leaves it); reading it first puts back the default, so the assignment takes.
+						System.ComponentModel.AttributeCollection browsable = this.BrowsableAttributes;
 						this.BrowsableAttributes = new System.ComponentModel.AttributeCollection(new System.Attribute[] { new MultipleSelectionBrowsableAttribute(true) });
 					}
 					

@@ -105,6 +105,22 @@ namespace Renvizo.Audio.Design.Tests
         }
 
         [Fact]
+        public void AMixedSelectionShowsOnlyPropertiesMarkedForMultipleSelection()
+        {
+            using (Host host = new Host())
+            {
+                RectangleDrawObject rectangle = new RectangleDrawObject() { Layer = host.Layer };
+                RoundedRectangleDrawObject rounded = new RoundedRectangleDrawObject() { Layer = host.Layer };
+                host.View.DrawObjects.Add(rectangle);
+                host.View.DrawObjects.Add(rounded);
+                PropertyGrid grid = Show(host, rectangle, rounded);
+
+                Assert.NotNull(Find(grid, "Line Width"));
+                Assert.Null(Find(grid, "Rectangle"));
+            }
+        }
+
+        [Fact]
         public void ASelectionOverTheViewerLimitShowsAsOneSummary()
         {
             using (Host host = new Host())
