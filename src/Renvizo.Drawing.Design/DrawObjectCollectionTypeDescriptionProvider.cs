@@ -10,13 +10,4 @@ namespace Renvizo.Drawing.Design
             return instance.GetType() == typeof(DrawObjectCollection) ? new WrappedDrawObjectCollection((DrawObjectCollection)instance) : null;
         }
     }
-
-    /// <summary>Shows a cable in the property grid as its WrappedCable.</summary>
-    public class CableTypeDescriptionProvider : WrapperTypeDescriptionProvider
-    {
-        protected override object CreateWrapper(object instance)
-        {
-            return new WrappedCable((Cable)instance);
-        }
-    }
 }
