@@ -1,13 +1,7 @@
 namespace Renvizo.Drawing.Design
 {
-    /// <summary>How a drawing is laid out on the printed page: fitted to the margins.</summary>
+    /// <summary>How a drawing is laid out on the printed page; ViewerPrintDocument fits it to the margins.</summary>
     public class PageLayoutType
     {
-        public PageLayoutType()
-        {
-            this.FitToMargins = true;
-        }
-
-        public bool FitToMargins { get; set; }
     }
 }

@@ -32,11 +32,6 @@ namespace Renvizo.Drawing
             get { return new float[] { this.m11, this.m12, this.m21, this.m22, this.dx, this.dy }; }
         }
 
-        public bool IsIdentity
-        {
-            get { return this.m11 == 1 && this.m12 == 0 && this.m21 == 0 && this.m22 == 1 && this.dx == 0 && this.dy == 0; }
-        }
-
         public void Translate(float offsetX, float offsetY)
         {
             this.Translate(offsetX, offsetY, MatrixOrder.Prepend);
@@ -52,18 +47,8 @@ namespace Renvizo.Drawing
             this.Multiply(new Matrix2d(scaleX, 0, 0, scaleY, 0, 0), MatrixOrder.Prepend);
         }
 
-        public void Scale(float scaleX, float scaleY, MatrixOrder order)
-        {
-            this.Multiply(new Matrix2d(scaleX, 0, 0, scaleY, 0, 0), order);
-        }
-
         /// <summary>Rotates by an angle in degrees, clockwise on screen where y points down.</summary>
         public void Rotate(float angle)
-        {
-            this.Rotate(angle, MatrixOrder.Prepend);
-        }
-
-        public void Rotate(float angle, MatrixOrder order)
         {
             double radians = angle * Math.PI / 180.0;
             float cos = (float)Math.Cos(radians);
@@ -74,7 +59,7 @@ namespace Renvizo.Drawing
                 cos = (float)Math.Round(cos);
                 sin = (float)Math.Round(sin);
             }
-            this.Multiply(new Matrix2d(cos, sin, -sin, cos, 0, 0), order);
+            this.Multiply(new Matrix2d(cos, sin, -sin, cos, 0, 0), MatrixOrder.Prepend);
         }
 
         public void Multiply(Matrix2d matrix)
