@@ -1200,7 +1200,7 @@ namespace Renvizo.Audio.Design
             if (continueChanging)
             {
                 TransactionCommand transactor = CommandManager.BeginTransaction("Delete");
-                CommandManager.Add(new Renvizo.Drawing.Design.Commands.RemoveDrawObjects(this, AudioView.Selection));
+                CommandManager.Do(new Renvizo.Drawing.Design.Commands.RemoveDrawObjects(this, AudioView.Selection));
                 // When a product instance collection is passed in, the matching product instances
                 // are removed in the same transaction as their symbols.
                 if (args != null && args.Length == 1 && args[0] is ProductInstanceCollection)
@@ -1650,10 +1650,8 @@ namespace Renvizo.Audio.Design
             foreach (DrawObject drawObject in AudioView.DrawObjects)
             {
                 ProductInstanceDrawObjectCollection productInstanceDrawObjectCollection = drawObject as ProductInstanceDrawObjectCollection;
-                // ProductInstance is dereferenced without a null check, so any product draw object
-                // on the page must have an instance here; pasted copies, whose ProductInstance is
-                // set to null, would throw.
-                if (productInstanceDrawObjectCollection != null && productInstanceDrawObjectCollection.ProductInstance.Equals(e.ProductInstance))
+                // Pasted copies have no ProductInstance, so the added instance is the one compared.
+                if (productInstanceDrawObjectCollection != null && e.ProductInstance.Equals(productInstanceDrawObjectCollection.ProductInstance))
                 {
                     found = true;
                     break;
@@ -1671,10 +1669,9 @@ namespace Renvizo.Audio.Design
                 }
                 if (symbol != null)
                 {
-                    // Left, Top, Width and Height are in the parent's coordinates, not the
-                    // control's client area. The point is mapped to world space, and the new
+                    // The centre of the client area is mapped to world space, and the new
                     // symbol's centre is moved there.
-                    Point point = new Point(Left + Width / 2, Top + Height / 2);
+                    Point point = new Point(ClientSize.Width / 2, ClientSize.Height / 2);
                     PointF pointF = new PointF(point.X, point.Y);
                     pointF = Utils.TransformPoint(DeviceToWorld, pointF);
 
@@ -1718,7 +1715,7 @@ namespace Renvizo.Audio.Design
             foreach (DrawObject drawObject in AudioView.DrawObjects)
             {
                 ProductInstanceDrawObjectCollection pidoc = drawObject as ProductInstanceDrawObjectCollection;
-                if (pidoc != null)
+                if (pidoc != null && pidoc.ProductInstance != null)
                 {
                     foreach (ProductInstance tempProductInstance in pidoc.ProductInstance.Accessories)
                     {
@@ -1738,12 +1735,10 @@ namespace Renvizo.Audio.Design
 
             if (currentProductInstanceDrawObject != null)
             {
-                // The Y coordinate is half the height, not Top plus half the height. Accessories
-                // are therefore lined up by the parent's height only, not by its vertical
-                // position.
+                // The accessory is centred on its parent.
                 PointF currentCenter = new PointF(
                     currentProductInstanceDrawObject.BoundingRectangle.Left + currentProductInstanceDrawObject.BoundingRectangle.Width / 2,
-                    currentProductInstanceDrawObject.BoundingRectangle.Height / 2);
+                    currentProductInstanceDrawObject.BoundingRectangle.Top + currentProductInstanceDrawObject.BoundingRectangle.Height / 2);
                 DrawingView symbol = LoadDrawing(accessory.Product);
                 if (symbol != null)
                 {
@@ -1752,7 +1747,7 @@ namespace Renvizo.Audio.Design
                     newProductInstanceDrawObject.SetDrawing(symbol);
                     PointF newCenter = new PointF(
                         newProductInstanceDrawObject.BoundingRectangle.Left + newProductInstanceDrawObject.BoundingRectangle.Width / 2,
-                        newProductInstanceDrawObject.BoundingRectangle.Height / 2);
+                        newProductInstanceDrawObject.BoundingRectangle.Top + newProductInstanceDrawObject.BoundingRectangle.Height / 2);
                     newCenter.X = currentCenter.X - newCenter.X;
                     newCenter.Y = currentCenter.Y - newCenter.Y;
                     newProductInstanceDrawObject.Translate(newCenter.X, newCenter.Y);
@@ -1779,7 +1774,7 @@ namespace Renvizo.Audio.Design
             foreach (DrawObject drawObject in AudioView.DrawObjects)
             {
                 ProductInstanceDrawObjectCollection productInstanceDrawObjectCollection = drawObject as ProductInstanceDrawObjectCollection;
-                if (productInstanceDrawObjectCollection != null && productInstanceDrawObjectCollection.ProductInstance.Equals(productInstance))
+                if (productInstanceDrawObjectCollection != null && productInstance.Equals(productInstanceDrawObjectCollection.ProductInstance))
                 {
                     temp.Add(productInstanceDrawObjectCollection);
                 }
@@ -1790,20 +1785,18 @@ namespace Renvizo.Audio.Design
             if (temp.Count <= 0) return;
             if (!AudioView.Changing(temp)) return;
 
-            foreach (DrawObject drawObject in temp)
-            {
-                AudioView.DrawObjects.Remove(drawObject);
-            }
+            // Inside a transaction (Delete) the removal is recorded with it, so one Undo restores it.
+            RemoveDrawObjects removal = new RemoveDrawObjects(this, temp);
+            if (CommandManager.InTransaction) CommandManager.Do(removal); else removal.Do();
             AudioView.Changed(temp);
         }
 
         void ProductInstances_ProductInstanceRemoved(object sender, ProductInstancesEventArgs e)
         {
-            // Accessories are removed before the product itself, and only one level deep; nested
-            // accessories are not visited here.
+            // Accessories, with their own accessories, are removed before the product itself.
             foreach (ProductInstance accessory in e.ProductInstance.Accessories)
             {
-                Remove(accessory);
+                ProductInstances_ProductInstanceRemoved(sender, new ProductInstancesEventArgs(accessory));
             }
             Remove(e.ProductInstance);
         }

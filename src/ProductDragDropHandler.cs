@@ -1,9 +1,11 @@
 using System.Drawing;
 using System.Windows.Forms;
+using Renvizo.Design;
 using Renvizo.Drawing;
 using Renvizo.Drawing.Design;
 using Renvizo.Drawing.Design.Commands;
 using Renvizo.Project;
+using Renvizo.Project.Design;
 
 namespace Renvizo.Audio.Design
 {
@@ -33,17 +35,25 @@ namespace Renvizo.Audio.Design
         public virtual void Drop(Viewer viewer, IDataObject data, PointF point)
         {
             Product product = (Product)data.GetData(typeof(Product));
-            this.Place(new ProductInstance(product, product.Description), point);
+            ProductInstance productInstance = new ProductInstance(product, product.Description);
+            AudioViewer audioViewer = (AudioViewer)this.viewer;
+            // The new instance joins the project's instances in the same undo step as its symbol.
+            TransactionCommand transaction = audioViewer.CommandManager.BeginTransaction("Drop");
+            if (this.Place(productInstance, point) && audioViewer.ProductInstances != null)
+            {
+                audioViewer.CommandManager.Do(new AddProductInstanceCommand(audioViewer.ProductInstances, productInstance));
+            }
+            transaction.Commit();
         }
 
-        /// <summary>Loads the instance's symbol through the audio viewer and adds it, undoably.</summary>
-        protected void Place(ProductInstance productInstance, PointF point)
+        /// <summary>Loads the instance's symbol through the audio viewer and adds it, undoably; false when it has none.</summary>
+        protected bool Place(ProductInstance productInstance, PointF point)
         {
             AudioViewer audioViewer = (AudioViewer)this.viewer;
             DrawingView symbol = audioViewer.LoadDrawing(productInstance.Product);
             if (symbol == null)
             {
-                return;
+                return false;
             }
             ProductInstanceDrawObjectCollection drawObject = new ProductInstanceDrawObjectCollection() { ProductInstance = productInstance };
             drawObject.SetDrawing(symbol);
@@ -52,6 +62,7 @@ namespace Renvizo.Audio.Design
             SelectionCollection added = new SelectionCollection();
             added.Add(drawObject);
             audioViewer.CommandManager.Do(new AddDrawObjects(audioViewer, added, true));
+            return true;
         }
     }
 }

@@ -16,6 +16,12 @@ namespace Renvizo.Design
             get { return this.history.Count; }
         }
 
+        /// <summary>Gets whether a transaction is open, collecting what is added or done.</summary>
+        public bool InTransaction
+        {
+            get { return this.transaction != null; }
+        }
+
         public TransactionCommand BeginTransaction(string name)
         {
             this.transaction = new TransactionCommand(this, name);

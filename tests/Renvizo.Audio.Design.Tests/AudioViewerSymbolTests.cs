@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.GZip;
 using Renvizo.Drawing;
@@ -19,16 +20,19 @@ namespace Renvizo.Audio.Design.Tests
         {
             using (Host host = new Host())
             {
+                host.Viewer.Dock = DockStyle.None;
+                host.Viewer.Bounds = new Rectangle(0, 100, 800, 500);
                 var amplifier = new ProductInstance(Product(host, "rect 0 0 100 40"), "Amplifier");
                 amplifier.Accessories.Add(new ProductInstance(Product(host, "rect 0 0 20 10"), "Handles"));
+                amplifier.Accessories[0].Accessories.Add(new ProductInstance(Product(host, "rect 0 0 10 10"), "Filter"));
                 var instances = new ProductInstanceCollection();
                 host.Viewer.ProductInstances = instances;
                 instances.Add(amplifier);
 
-                // The viewer's centre less the symbol's, cut to whole grid steps.
-                Assert.Equal(new RectangleF(350, 250, 100, 40), host.View.DrawObjects.Children[0].BoundingRectangle);
-                // The accessory is centred on the product's X and on half its height.
-                Assert.Equal(new RectangleF(390, 15, 20, 10), host.View.DrawObjects.Children[1].BoundingRectangle);
+                // The client area's centre less the symbol's, cut to whole grid steps.
+                Assert.Equal(new RectangleF(350, 200, 100, 40), host.View.DrawObjects.Children[0].BoundingRectangle);
+                // The accessory is centred on the product.
+                Assert.Equal(new RectangleF(390, 215, 20, 10), host.View.DrawObjects.Children[1].BoundingRectangle);
                 instances.FireRemoved(amplifier);
                 Assert.Empty(host.View.DrawObjects);
             }
@@ -41,17 +45,24 @@ namespace Renvizo.Audio.Design.Tests
             {
                 var instances = new ProductInstanceCollection();
                 host.Viewer.ProductInstances = instances;
+                instances.Add(new ProductInstance(Product(host, "rect 0 0 50 40"), "Rack"));
+                host.View.Selection.Add(host.View.DrawObjects.Children[0]);
+                host.Viewer.ExecuteCommand("EditCopy");
+                host.Viewer.PasteToCurrentLayer(false);
                 var amplifier = new ProductInstance(Product(host, "rect 0 0 100 40"), "Amplifier");
+                amplifier.Accessories.Add(new ProductInstance(Product(host, "rect 0 0 20 10"), "Patch panel"));
                 instances.Add(amplifier);
-                DrawObject symbol = Assert.Single(host.View.DrawObjects);
-                host.View.Selection.Add(symbol);
+                var drawing = new List<DrawObject>(host.View.DrawObjects);
+                Assert.Equal(4, drawing.Count);
+                host.View.Selection.Clear();
+                host.View.Selection.Add(drawing[2]);
                 host.Viewer.Focus();
                 Assert.True(host.Viewer.ExecuteCommand("Delete", instances));
-                Assert.Empty(instances);
-                Assert.Empty(host.View.DrawObjects);
+                Assert.Equal(1, instances.Count);
+                Assert.Equal(2, host.View.DrawObjects.Count);
                 Assert.True(host.Viewer.CommandManager.Undo());
-                Assert.Same(amplifier, Assert.Single(instances));
-                Assert.Same(symbol, Assert.Single(host.View.DrawObjects));
+                Assert.Same(amplifier, instances.Last());
+                Assert.Equal(drawing, host.View.DrawObjects);
             }
         }
 

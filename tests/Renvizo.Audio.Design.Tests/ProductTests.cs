@@ -114,12 +114,17 @@ namespace Renvizo.Audio.Design.Tests
             {
                 host.Viewer.ProductProvider = new Provider(Host.Symbol("layer Front View", "rect 0 0 100 50"));
                 host.Viewer.DragDropHandlers.Add(new ProductDragDropHandler(host.Viewer, host.Viewer.ProductProvider));
+                host.Viewer.ProductInstances = new ProductInstanceCollection();
                 Point screen = host.Viewer.PointToScreen(new Point(400, 300));
                 DragEventArgs e = new DragEventArgs(new DataObject(Amplifier), 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.Copy);
                 typeof(Control).GetMethod("OnDragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(host.Viewer, new object[] { e });
                 ProductInstanceDrawObjectCollection symbol = (ProductInstanceDrawObjectCollection)Assert.Single(host.View.DrawObjects.Children);
                 Assert.Same(Amplifier, symbol.ProductInstance.Product);
                 Assert.Equal(new RectangleF(350, 275, 100, 50), symbol.BoundingRectangle);
+                Assert.Same(symbol.ProductInstance, Assert.Single(host.Viewer.ProductInstances));
+                Assert.True(host.Viewer.CommandManager.Undo());
+                Assert.Empty(host.Viewer.ProductInstances);
+                Assert.Empty(host.View.DrawObjects);
             }
         }
 

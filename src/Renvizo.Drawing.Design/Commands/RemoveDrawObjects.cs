@@ -15,8 +15,7 @@ namespace Renvizo.Drawing.Design.Commands
         {
             this.viewer = viewer;
             this.drawObjects = new List<DrawObject>(selection);
-            // The places are taken now, in drawing order, since a handler may take an object off
-            // before Do runs (AudioViewer's Delete announces removed product instances first).
+            // The places are taken now, in drawing order, so that undo puts each back where it stood.
             this.drawObjects.Sort((first, second) => IndexOf(first).CompareTo(IndexOf(second)));
             foreach (DrawObject drawObject in this.drawObjects)
             {
@@ -33,7 +32,6 @@ namespace Renvizo.Drawing.Design.Commands
                 {
                     this.parents[i].Remove(this.drawObjects[i]);
                 }
-                this.viewer.View.Selection.Remove(this.drawObjects[i]);
             }
             this.viewer.Invalidate();
         }
