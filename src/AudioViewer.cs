@@ -762,12 +762,10 @@ namespace Renvizo.Audio.Design
         bool MoveForward(UICommand command, object[] args)
         {
             TransactionCommand transactor = CommandManager.BeginTransaction("Move Forward");
-            // Every selected object is moved to one index computed from the first selected
-            // object's position, not to an index based on its own position.
             foreach (DrawObject drawObject in AudioView.Selection)
                 CommandManager.Add(new ChangeOrderCommand(AudioView.DrawObjects,
                     drawObject,
-                    Math.Min(AudioView.DrawObjects.Children.IndexOf(AudioView.Selection[0]) + 1, AudioView.DrawObjects.Children.Count-1)));
+                    Math.Min(AudioView.DrawObjects.Children.IndexOf(drawObject) + 1, AudioView.DrawObjects.Children.Count-1)));
 
 			transactor.Commit();
             transactor.Do();
@@ -780,7 +778,7 @@ namespace Renvizo.Audio.Design
             foreach (DrawObject drawObject in AudioView.Selection)
                 CommandManager.Add(new ChangeOrderCommand(AudioView.DrawObjects,
                     drawObject,
-                    Math.Max(AudioView.DrawObjects.Children.IndexOf(AudioView.Selection[0]) - 1, 0)));
+                    Math.Max(AudioView.DrawObjects.Children.IndexOf(drawObject) - 1, 0)));
 
 			transactor.Commit();
             transactor.Do();

@@ -75,7 +75,14 @@ namespace AudioDesigner
                 foreach (string name in viewer.Commands.Names)
                 {
                     string command = name;
-                    ToolStripMenuItem item = new ToolStripMenuItem(command, null, delegate { viewer.ExecuteCommand(command); });
+                    // These two toggles wait for tools that a caller adds to viewer.Tools; the example adds none.
+                    if ((command == "ConnectionTool" || command == "PrintAreaSelectionSet") && !viewer.Tools.ContainsKey(command))
+                    {
+                        continue;
+                    }
+                    // UpdateAttributes takes the host's cable attribute names, one a line.
+                    object[] args = command == "UpdateAttributes" ? new object[] { "Length\r\nColour" } : new object[0];
+                    ToolStripMenuItem item = new ToolStripMenuItem(command, null, delegate { viewer.ExecuteCommand(command, args); });
                     Renvizo.Design.CommandState state = viewer.UpdateCommand(command);
                     item.Enabled = state == null || state.Enabled;
                     item.Checked = state != null && state.Checked;

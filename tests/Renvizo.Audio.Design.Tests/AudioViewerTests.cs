@@ -63,18 +63,19 @@ namespace Renvizo.Audio.Design.Tests
 
                 Assert.True(host.Viewer.Focus());
                 bool veto = true;
-                int deleted = 0;
+                List<DrawObject> deleted = new List<DrawObject>();
                 host.Viewer.Deleting += (sender, e) => e.ContinueChanging = !veto;
-                host.Viewer.Deleted += (sender, e) => deleted++;
+                host.Viewer.Deleted += (sender, e) => deleted.AddRange(e.Selection);
                 Assert.True(host.Viewer.ExecuteCommand("Delete"));
                 Assert.Equal(3, host.View.DrawObjects.Count);
                 Assert.Empty(host.View.Selection);
-                Assert.Equal(1, deleted);
+                Assert.Equal(new DrawObject[] { c, a }, deleted);
 
                 veto = false;
                 Select(host, c, a);
                 host.Viewer.ExecuteCommand("Delete");
                 Assert.Same(b, Assert.Single(host.View.DrawObjects));
+                Assert.Equal(new DrawObject[] { c, a, c, a }, deleted);
                 host.Viewer.CommandManager.Undo();
                 Assert.Equal(new DrawObject[] { a, b, c }, host.View.DrawObjects);
             }
@@ -299,6 +300,15 @@ namespace Renvizo.Audio.Design.Tests
                 Assert.Equal(new DrawObject[] { a, b, c, d }, host.View.DrawObjects);
                 host.Viewer.ExecuteCommand("MoveBack");
                 Assert.Equal(new DrawObject[] { b, a, c, d }, host.View.DrawObjects);
+                Line e = host.AddLine(0, 0, 1, 1);
+                Select(host, a, d);
+                host.Viewer.ExecuteCommand("MoveForward");
+                Assert.Equal(new DrawObject[] { b, c, a, e, d }, host.View.DrawObjects);
+                host.Viewer.CommandManager.Undo();
+                host.Viewer.ExecuteCommand("MoveBack");
+                Assert.Equal(new DrawObject[] { a, b, d, c, e }, host.View.DrawObjects);
+                host.Viewer.CommandManager.Undo();
+                Assert.Equal(new DrawObject[] { b, a, c, d, e }, host.View.DrawObjects);
             }
         }
 
@@ -318,6 +328,18 @@ namespace Renvizo.Audio.Design.Tests
                 host.Viewer.ExecuteCommand("MirrorVertically");
                 Assert.Equal(new RectangleF(0, 0, 12, 10), text.BoundingRectangle);
                 Assert.Equal(new[] { 1F, -1F }, new[] { text.GetMatrix().Elements[3], line.GetMatrix().Elements[3] });
+
+                // In a moved group the counter-flip is made in world space too.
+                host.Viewer.CommandManager.Undo();
+                host.Viewer.ExecuteCommand("Group");
+                host.View.Selection.Transform(new Matrix2d(1, 0, 0, 1, 100, 50));
+                host.Viewer.ExecuteCommand("MirrorHorizontally");
+                Assert.Equal(new RectangleF(188, 60, 12, 10), text.BoundingRectangle);
+                host.Viewer.CommandManager.Undo();
+                host.Viewer.ExecuteCommand("MirrorVertically");
+                Assert.Equal(new RectangleF(100, 50, 12, 10), text.BoundingRectangle);
+                host.Viewer.CommandManager.Undo();
+                Assert.Equal(new RectangleF(100, 60, 12, 10), text.BoundingRectangle);
             }
         }
 

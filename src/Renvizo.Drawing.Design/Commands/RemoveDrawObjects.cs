@@ -33,7 +33,6 @@ namespace Renvizo.Drawing.Design.Commands
                 {
                     this.parents[i].Remove(this.drawObjects[i]);
                 }
-                this.viewer.View.Selection.Remove(this.drawObjects[i]);
             }
             this.viewer.Invalidate();
         }

@@ -3,7 +3,7 @@ using Renvizo.Design;
 
 namespace Renvizo.Drawing.Design.Commands
 {
-    /// <summary>Applies a matrix, in its parent's space, to one object.</summary>
+    /// <summary>Applies a world-space matrix to one object, nested or not.</summary>
     public class TransformDrawObject : Command
     {
         private readonly Viewer viewer;
@@ -15,7 +15,12 @@ namespace Renvizo.Drawing.Design.Commands
         {
             this.viewer = viewer;
             this.drawObject = drawObject;
-            this.matrix = matrix.Clone();
+            // In the parent's space the matrix reads: to world, the matrix, back from world.
+            this.matrix = drawObject.Parent.ModelToWorld;
+            this.matrix.Multiply(matrix, MatrixOrder.Append);
+            Matrix2d worldToParent = drawObject.Parent.ModelToWorld;
+            worldToParent.Invert();
+            this.matrix.Multiply(worldToParent, MatrixOrder.Append);
             this.oldMatrix = drawObject.GetMatrix();
         }
 
