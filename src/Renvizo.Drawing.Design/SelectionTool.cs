@@ -100,9 +100,7 @@ namespace Renvizo.Drawing.Design
                 Matrix2d matrix = new Matrix2d();
                 matrix.Translate(this.current.X - this.start.X, this.current.Y - this.start.Y);
                 SelectionCollection moved = (SelectionCollection)selection.Clone();
-                viewer.CommandManager.Do(new TransformSelection(viewer, moved, matrix));
-                viewer.DisconnectMovedTargets(moved);
-                viewer.ConnectMovedTargets(moved);
+                viewer.CommandManager.Do(new TransformSelection(viewer, moved, matrix, true));
             }
             else if (!this.moving)
             {

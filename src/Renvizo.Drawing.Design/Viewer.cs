@@ -453,7 +453,10 @@ namespace Renvizo.Drawing.Design
             }
         }
 
-        /// <summary>Joins moved objects' connection points that now meet another object's point.</summary>
+        /// <summary>
+        /// Joins moved objects' connection points that now meet another object's point: the other
+        /// object's point is the source, the moved one's the target; a pair of objects joins once.
+        /// </summary>
         protected internal void ConnectMovedTargets(SelectionCollection selection)
         {
             if (this.View == null)
@@ -461,20 +464,20 @@ namespace Renvizo.Drawing.Design
                 return;
             }
             HashSet<DrawObject> moved = Flatten(selection);
-            List<ConnectionPoint> targets = new List<ConnectionPoint>();
+            List<ConnectionPoint> sources = new List<ConnectionPoint>();
             VisitDrawObjectTree(this.View.DrawObjects, drawObject =>
             {
                 if (!moved.Contains(drawObject))
                 {
-                    targets.AddRange(drawObject.ConnectionPoints);
+                    sources.AddRange(drawObject.ConnectionPoints);
                 }
             });
             foreach (DrawObject drawObject in moved)
             {
-                foreach (ConnectionPoint source in drawObject.ConnectionPoints)
+                foreach (ConnectionPoint target in drawObject.ConnectionPoints)
                 {
-                    ConnectionPoint target = targets.Find(candidate => Meet(source, candidate) && !this.IsConnected(source, candidate));
-                    if (target != null)
+                    ConnectionPoint source = sources.Find(candidate => Meet(target, candidate) && !this.IsConnected(target, candidate));
+                    if (source != null)
                     {
                         Connection connection = new Connection(source, target);
                         this.View.Connections.Add(connection);
@@ -594,11 +597,17 @@ namespace Renvizo.Drawing.Design
             return this.View == null ? null : this.dragDropHandlers.Find(handler => handler.CanDrop(data));
         }
 
+        /// <summary>Whether the objects (below the root) of two points are joined already.</summary>
         private bool IsConnected(ConnectionPoint first, ConnectionPoint second)
         {
             return this.View.Connections.Exists(connection =>
-                (connection.SourceConnectionPoint == first && connection.TargetConnectionPoint == second) ||
-                (connection.SourceConnectionPoint == second && connection.TargetConnectionPoint == first));
+                (SameRoot(connection.SourceConnectionPoint, first) && SameRoot(connection.TargetConnectionPoint, second)) ||
+                (SameRoot(connection.SourceConnectionPoint, second) && SameRoot(connection.TargetConnectionPoint, first)));
+        }
+
+        private static bool SameRoot(ConnectionPoint first, ConnectionPoint second)
+        {
+            return first.Owner.RootDrawObject == second.Owner.RootDrawObject;
         }
 
         private static bool Meet(ConnectionPoint first, ConnectionPoint second)

@@ -2,7 +2,7 @@ using System;
 
 namespace Renvizo.Drawing
 {
-    /// <summary>Joins a moved object's connection point to another object's point.</summary>
+    /// <summary>Joins another object's connection point (the source) to a moved object's point (the target).</summary>
     [Serializable]
     public class Connection
     {

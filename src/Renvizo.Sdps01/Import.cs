@@ -23,9 +23,17 @@ namespace Renvizo.Sdps01
             this.mode = mode;
         }
 
+        /// <summary>Reads the whole symbol into a scratch drawing first, so one that fails writes nothing.</summary>
         public void LoadFromStream(DrawingView drawing, Stream stream)
         {
-            StreamReader reader = new StreamReader(stream);
+            string text = new StreamReader(stream).ReadToEnd();
+            this.Load(new DrawingView(), text);
+            this.Load(drawing, text);
+        }
+
+        private void Load(DrawingView drawing, string text)
+        {
+            StringReader reader = new StringReader(text);
             Layer layer = null;
             DrawObject last = null;
             bool header = false;

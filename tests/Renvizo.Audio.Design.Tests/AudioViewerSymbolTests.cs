@@ -78,7 +78,7 @@ namespace Renvizo.Audio.Design.Tests
                 Assert.Equal(new PointF(5, 5), ((Line)Assert.Single(host.Viewer.LoadDrawing(product).DrawObjects)).EndPoint);
 
                 Assert.Null(host.Viewer.LoadDrawing(new Product(Guid.NewGuid(), "Unknown", "U", "M")));
-                product = Product(host, "nothing");
+                product = Product(host, "line 0 0 1 1", "nothing");
                 Assert.Throws<FormatException>(() => host.Viewer.LoadDrawing(product));
                 host.Viewer.LoadDrawing2 = (buffer, drawing) =>
                 {
@@ -115,20 +115,28 @@ namespace Renvizo.Audio.Design.Tests
             {
                 Layer side = host.View.Layers.Add("Side View");
                 host.View.Layers.Add("Side View Clearances");
-                var rack = Place(host, "layer Front View", "rect 0 0 500 889", "point 0 0", "point 0 444.5", "point 500 0", "point 500 444.5", "layer Side View", "rect 1000 0 100 889");
-                DrawObject deviceSide = Place(host, "attribute _SwitchedLayers Yes", "layer Front View", "rect 0 1000 500 444.5", "point 0 1000", "layer Side View", "rect 1200 1000 50 444.5").Children[1];
+                Place(host, "layer Front View", "rect 0 0 500 889", "point 0 0", "point 0 444.5", "point 500 0", "point 500 444.5", "layer Side View", "rect 1000 0 100 889");
+                DrawObject deviceSide = Place(host, "attribute _SwitchedLayers Yes", "layer Front View", "rect 0 1000 500 444.5", "point 0 1000", "point 500 1000", "layer Side View", "rect 1200 1000 50 444.5").Children[1];
+                Action<float, int> shifted = (left, connections) =>
+                {
+                    Assert.Equal(left, deviceSide.BoundingRectangle.Left);
+                    Assert.Equal(connections, host.View.Connections.Count);
+                };
 
-                // The rack's corner snaps onto the device's point and they connect.
-                Drag(host, new Point(250, 200), new Point(255, 1195));
-                Assert.Single(host.View.Connections);
-                Assert.Equal(new PointF(0, 1000), rack.BoundingRectangle.Location);
+                // The device's ears snap onto the rack's rails: the pair connects once.
+                Drag(host, new Point(250, 1200), new Point(255, 205));
+                Assert.Equal(new PointF(0, 0), deviceSide.Parent.BoundingRectangle.Location);
                 // Rack side right less device point X (1100 - 0), less rail X less rack side left (0 - 1000).
-                Assert.Equal(1200 + 2100, deviceSide.BoundingRectangle.Left);
+                shifted(1200 + 2100, 1);
                 Assert.False(side.Displayed);
+                Assert.True(host.Viewer.CommandManager.Undo());
+                shifted(1200, 0);
 
-                Drag(host, new Point(250, 1600), new Point(250, 2600));
-                Assert.Empty(host.View.Connections);
-                Assert.Equal(1200, deviceSide.BoundingRectangle.Left);
+                Drag(host, new Point(250, 1200), new Point(255, 205));
+                Drag(host, new Point(250, 200), new Point(250, 1200));
+                shifted(1200, 0);
+                Assert.True(host.Viewer.CommandManager.Undo());
+                shifted(3300, 1);
 
                 // Two columns of targets without rack-unit spacing are no enclosure.
                 var plate = new RectangleDrawObject();

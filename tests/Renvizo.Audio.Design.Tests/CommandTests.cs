@@ -126,12 +126,12 @@ namespace Renvizo.Audio.Design.Tests
                 viewer.CommandManager.Do(new TransformSelection(viewer, moved, new Matrix2d(1, 0, 0, 1, 10, 0)));
                 viewer.Reconnect(moved);
                 viewer.Reconnect(moved);
-                Assert.Equal(new DrawObject[] { moving, target }, Assert.Single(viewer.Added));
+                Assert.Equal(new DrawObject[] { target, moving }, Assert.Single(viewer.Added));
                 Assert.Single(viewer.View.Connections);
                 Assert.Empty(viewer.Removed);
                 viewer.CommandManager.Undo();
                 viewer.Reconnect(moved);
-                Assert.Equal(new DrawObject[] { moving, target }, Assert.Single(viewer.Removed));
+                Assert.Equal(new DrawObject[] { target, moving }, Assert.Single(viewer.Removed));
                 Assert.Empty(viewer.View.Connections);
             }
         }
