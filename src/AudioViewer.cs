@@ -1518,9 +1518,10 @@ namespace Renvizo.Audio.Design
                     }
                 }
 
-                if (System.Globalization.RegionInfo.CurrentRegion.IsMetric)
+                if (System.Globalization.RegionInfo.CurrentRegion.IsMetric && Type.GetType("Mono.Runtime") == null)
                 {
                     // the PageSetupDialog will show metric units hundredths of a millimeter rather than hundredths of an inch
+                    // (Mono's dialog takes hundredths of an inch and shows millimetres itself, so there they stay unconverted)
                     pageSettings.Margins = System.Drawing.Printing.PrinterUnitConvert.Convert(pageSettings.Margins, System.Drawing.Printing.PrinterUnit.Display, System.Drawing.Printing.PrinterUnit.TenthsOfAMillimeter);
                 }
 
@@ -1627,6 +1628,12 @@ namespace Renvizo.Audio.Design
             // Preview builds its own print document, flagged for preview, rather than reusing the
             // cached one used for printing.
             AudioPrintDocument printDocument = GetPrintDocument(true);
+            if (this.AudioView.PageSettings != null)
+            {
+                // It starts from the view's page settings and printer, as the printing one does.
+                printDocument.DefaultPageSettings = this.AudioView.PageSettings.Clone() as PageSettings;
+                printDocument.PrinterSettings = printDocument.DefaultPageSettings.PrinterSettings;
+            }
             printPreviewDialog.Document = printDocument;
             printPreviewDialog.DesktopBounds = SystemInformation.WorkingArea;
             printPreviewDialog.StartPosition = FormStartPosition.CenterScreen;

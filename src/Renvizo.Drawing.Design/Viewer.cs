@@ -251,10 +251,10 @@ namespace Renvizo.Drawing.Design
             this.CommandManager.Do(new AddDrawObjects(this, all, true));
         }
 
-        /// <summary>Fits the whole drawing in the control.</summary>
+        /// <summary>Fits the whole displayed drawing in the control.</summary>
         public void ZoomToDocument()
         {
-            RectangleF bounds = this.View == null ? RectangleF.Empty : this.View.DrawObjects.BoundingRectangle;
+            RectangleF bounds = this.View == null ? RectangleF.Empty : GetDisplayedBounds(this.View.DrawObjects);
             if (bounds.Width <= 0 || bounds.Height <= 0)
             {
                 bounds = new RectangleF(bounds.X - 1000, bounds.Y - 1000, 2000, 2000);
@@ -360,6 +360,21 @@ namespace Renvizo.Drawing.Design
                     VisitDrawObjectTree(children, visitor);
                 }
             }
+        }
+
+        /// <summary>The world bounds of what is drawn: objects on hidden layers do not count.</summary>
+        internal static RectangleF GetDisplayedBounds(IEnumerable<DrawObject> drawObjects)
+        {
+            RectangleF bounds = RectangleF.Empty;
+            foreach (DrawObject drawObject in drawObjects)
+            {
+                if (drawObject.Layer == null || drawObject.Layer.Displayed)
+                {
+                    IEnumerable<DrawObject> children = drawObject as IEnumerable<DrawObject>;
+                    bounds = Utils.Union(bounds, children == null ? drawObject.BoundingRectangle : GetDisplayedBounds(children));
+                }
+            }
+            return bounds;
         }
 
         /// <summary>Reads draw objects archived by Copy.</summary>

@@ -17,10 +17,10 @@ namespace Renvizo.Drawing.Design
         /// <summary>Gets or sets whether the drawing prints in black only.</summary>
         public bool Monochrome { get; set; }
 
-        /// <summary>The matrix that fits the drawing's bounds in the margin bounds, centred.</summary>
+        /// <summary>The matrix that fits the displayed drawing's bounds in the margin bounds, centred.</summary>
         public Matrix2d GetPageMatrix(RectangleF marginBounds)
         {
-            RectangleF bounds = this.Viewer.View.DrawObjects.BoundingRectangle;
+            RectangleF bounds = Viewer.GetDisplayedBounds(this.Viewer.View.DrawObjects);
             float scale = Math.Min(marginBounds.Width / Math.Max(1, bounds.Width), marginBounds.Height / Math.Max(1, bounds.Height));
             Matrix2d matrix = new Matrix2d();
             matrix.Translate(marginBounds.Left + marginBounds.Width / 2, marginBounds.Top + marginBounds.Height / 2);

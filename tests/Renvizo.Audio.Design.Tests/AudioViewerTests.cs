@@ -43,7 +43,11 @@ namespace Renvizo.Audio.Design.Tests
                 host.Viewer.ExecuteCommand("ZoomToRectangle");
                 Assert.Equal(2, host.Viewer.Zoom);
 
-                Rect(host, 0, 0, 1000, 1000);
+                // A side view on a hidden layer, nested in a group, does not count.
+                DrawObjectCollection rack = new DrawObjectCollection();
+                rack.Add(new RectangleDrawObject() { Rectangle = new RectangleF(0, 0, 1000, 1000), Layer = host.Layer });
+                rack.Add(new RectangleDrawObject() { Rectangle = new RectangleF(-4000, 0, 9000, 9000), Layer = host.View.Layers.Add(new Layer("Side View") { Displayed = false }) });
+                host.View.DrawObjects.Add(rack);
                 host.Viewer.ExecuteCommand("ZoomToDocument");
                 Assert.Equal(new RectangleF(-50, -50, 1100, 1100), host.View.LastZoomSettings);
             }

@@ -48,6 +48,7 @@ namespace Renvizo.Audio.Design.Tests
         {
             using (Host host = Drawing())
             {
+                host.View.DrawObjects.Add(new Line() { EndPoint = new PointF(-3000, 3000), Layer = host.View.Layers.Add(new Layer("Side View") { Displayed = false }) });
                 Bitmap page = PreviewPage(host.Viewer.GetPrintDocument(false));
                 Rectangle ink = Ink(page, color => color.R < 200 || color.G < 200 || color.B < 200);
                 // A4 with one-inch margins; the 2:1 drawing fills the margins' width.
@@ -74,6 +75,7 @@ namespace Renvizo.Audio.Design.Tests
                     previews.Add(isPrintPreview);
                     return isPrintPreview ? own : null;
                 };
+                host.View.PageSettings = new PageSettings() { Landscape = true, Margins = new Margins(79, 79, 79, 79) };
                 PrintDocument shown = null;
                 AnswerDialogs(host, form =>
                 {
@@ -81,6 +83,8 @@ namespace Renvizo.Audio.Design.Tests
                     form.Close();
                 }, () => host.Viewer.ExecuteCommand("PrintPreview"));
                 Assert.Same(own, shown);
+                Assert.True(shown.DefaultPageSettings.Landscape);
+                Assert.Equal(new Margins(79, 79, 79, 79), shown.DefaultPageSettings.Margins);
 
                 host.Viewer.MonochromePrinting = true;
                 AudioPrintDocument fallback = host.Viewer.GetPrintDocument(false);
@@ -115,11 +119,17 @@ namespace Renvizo.Audio.Design.Tests
                         form.AcceptButton.PerformClick();
                         return;
                     }
-                    opened = ((PageSetupDialog)typeof(AudioViewer).GetField("pageSetupDialog1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.Viewer)).PageSettings;
+                    PageSetupDialog dialog = (PageSetupDialog)typeof(AudioViewer).GetField("pageSetupDialog1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.Viewer);
+                    opened = dialog.PageSettings;
+                    // Mono's dialog shows millimetres: the left margin typed as 20 mm, the others left.
+                    ((Control)typeof(PageSetupDialog).GetField("textbox_left", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).Text = "20";
                     form.AcceptButton.PerformClick();
                 }, () => host.Viewer.ExecuteCommand("PageSetup"));
                 Assert.True(opened.Landscape);
                 Assert.True(host.View.Dirty);
+                Margins margins = ((PrintDocument)typeof(AudioViewer).GetField("printDocument", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.Viewer)).DefaultPageSettings.Margins;
+                Assert.InRange(margins.Left, 78, 79);
+                Assert.InRange(margins.Top, 96, 100);
             }
         }
 
