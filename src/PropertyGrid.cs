@@ -142,11 +142,13 @@ namespace Renvizo.Audio.Design
 		
 		/// <summary>
 		/// Raising a selected-item change with no old item makes the grid capture new baseline
-		/// values after the view itself changed.
+		/// values after the view itself changed (an undo too). A drawing selection is rebuilt at
+		/// the next Idle, so its wrappers drop attribute values the change replaced.
 		/// </summary>
 		void View_OnChanged(object sender, ChangedEventArgs e)
 		{
 			this.bSelectionChanged = true;
+			this.bResetSelection |= this.selection != null;
 			this.OnSelectedGridItemChanged(new SelectedGridItemChangedEventArgs(null, this.SelectedGridItem));
 		}
 
@@ -166,8 +168,8 @@ namespace Renvizo.Audio.Design
 		}
 
 		/// <summary>
-		/// Setting objects directly drops the drawing selection. Otherwise a pending idle reset
-		/// could overwrite the objects set here.
+		/// Setting objects directly drops the drawing selection and cancels a pending idle reset,
+		/// which would otherwise overwrite the objects set here.
 		/// </summary>
 		public new object SelectedObject
 		{
@@ -176,6 +178,7 @@ namespace Renvizo.Audio.Design
             {
                 this.ClearSelectedObjects();
                 this.selection = null;
+                this.bResetSelection = false;
                 this.bSelectionChanged = true;
                 base.SelectedObject = value;   
             }
@@ -189,6 +192,7 @@ namespace Renvizo.Audio.Design
             {
                 this.ClearSelectedObjects();
                 this.selection = null;
+                this.bResetSelection = false;
                 this.bSelectionChanged = true;
                 base.SelectedObjects = value;
             }
@@ -305,6 +309,10 @@ namespace Renvizo.Audio.Design
 				if (this.AlwaysExpandAllGridItems)
 					this.ExpandAllGridItems();
             }
+
+			// Mono's grid focuses its default row without raising SelectedGridItemChanged, so the
+			// baseline of that row is captured here.
+			this.OnSelectedGridItemChanged(new SelectedGridItemChangedEventArgs(null, this.SelectedGridItem));
 			
 			base.OnSelectedObjectsChanged(e);
         }
@@ -598,9 +606,9 @@ namespace Renvizo.Audio.Design
             while (gi != null && gi.GridItemType != GridItemType.Root);
 
             // If the current property descriptor chain differs from the current one, then set new information
-            bool bPropertyDescriptorChainChanged = (pdc.Count == this.currentPropertyDescriptorChain.Count) ? false : true;
-            // Identical chains keep the old baseline. Re-reading it here would capture values
-            // already changed by an edit in progress.
+            bool bPropertyDescriptorChainChanged = (e.OldSelection != null && pdc.Count == this.currentPropertyDescriptorChain.Count) ? false : true;
+            // Identical chains keep the old baseline when focus moves between items. Re-reading it
+            // there would capture values already changed by an edit in progress.
             if (!bPropertyDescriptorChainChanged)
             {
                 int i = 0;

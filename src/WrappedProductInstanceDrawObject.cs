@@ -372,10 +372,12 @@ namespace Renvizo.Audio.Design
 
     /// <summary>
     /// Collection editor for the attribute list. It tells the designer about every add and remove,
-    /// and it gives new attributes names that do not clash.
+    /// and it gives new attributes names that do not clash, also with those added in the same session.
     /// </summary>
     class AttributeCollectionEditor : System.ComponentModel.Design.CollectionEditor
     {
+        private readonly List<AttributeEditableWrapper> created = new List<AttributeEditableWrapper>();
+
         public AttributeCollectionEditor(Type type)
             : base(type) { }
 
@@ -384,6 +386,7 @@ namespace Renvizo.Audio.Design
 			IServiceProvider provider, 
 			object value)
         {
+            this.created.Clear();
             // A clone is returned so the grid sees a new object. Reference equality would
             // otherwise hide the change and the Attributes setter would never run.
             object newValue = base.EditValue(context, provider, value);
@@ -407,7 +410,8 @@ namespace Renvizo.Audio.Design
 			{
 				WrappedProductInstanceDrawObject wpido = this.Context.Instance as WrappedProductInstanceDrawObject;
 				if (wpido != null)
-					aew.Name = wpido.Attributes.GetUniqueItemName();
+					aew.Name = wpido.Attributes.GetUniqueItemName(this.created);
+				this.created.Add(aew);
 
 				return aew;
 			}

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 
 namespace Renvizo.Design
 {
@@ -76,13 +77,13 @@ namespace Renvizo.Design
             return clone;
         }
 
-        /// <summary>A name no attribute here has: "Attribute1", "Attribute2" and so on.</summary>
-        public string GetUniqueItemName()
+        /// <summary>A name that no attribute here or among others has: "Attribute1", "Attribute2" and so on.</summary>
+        public string GetUniqueItemName(IEnumerable<AttributeEditableWrapper> others)
         {
             for (int i = 1; ; i++)
             {
                 string name = "Attribute" + i;
-                if (!this.items.Exists(item => item.Name == name))
+                if (!this.items.Concat(others).Any(item => item.Name == name))
                 {
                     return name;
                 }

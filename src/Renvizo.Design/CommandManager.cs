@@ -46,7 +46,7 @@ namespace Renvizo.Design
             this.Record(command, true);
         }
 
-        /// <summary>Reverts the last recorded step; false when there is none.</summary>
+        /// <summary>Reverts the last recorded step and tells the view; false when there is none.</summary>
         public bool Undo()
         {
             if (this.history.Count == 0)
@@ -54,6 +54,7 @@ namespace Renvizo.Design
                 return false;
             }
             this.history.Pop().Undo();
+            this.Changed(null);
             return true;
         }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 
 namespace Renvizo.Design
 {
@@ -29,6 +30,12 @@ namespace Renvizo.Design
         {
             object wrapper;
             return primary != null && associations.TryGetValue(primary, out wrapper) ? wrapper : null;
+        }
+
+        /// <summary>The object a wrapper was made for, or null.</summary>
+        internal static object FindOriginal(object wrapper)
+        {
+            return associations.FirstOrDefault(association => association.Value == wrapper).Key;
         }
 
         internal static void Associate(object primary, object wrapper)

@@ -4,7 +4,10 @@ using System.Globalization;
 
 namespace Renvizo.Design
 {
-    /// <summary>Shows a PointF's X and Y, calling back when either is edited.</summary>
+    /// <summary>
+    /// Shows a PointF's X and Y, calling back when either is edited; the callback records the
+    /// edit, so the property grid records none of its own.
+    /// </summary>
     public class WrappedPointF : WrappedObject
     {
         public delegate void OnPointChanged();
@@ -21,6 +24,7 @@ namespace Renvizo.Design
         }
 
         [RefreshProperties(RefreshProperties.All)]
+        [SuppressPropertyValueChangedCommand(true)]
         public float X
         {
             get { return this.OriginalPoint.X; }
@@ -32,6 +36,7 @@ namespace Renvizo.Design
         }
 
         [RefreshProperties(RefreshProperties.All)]
+        [SuppressPropertyValueChangedCommand(true)]
         public float Y
         {
             get { return this.OriginalPoint.Y; }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using Renvizo.Design;
 
 namespace Renvizo.Drawing.Design
 {
@@ -55,7 +56,10 @@ namespace Renvizo.Drawing.Design
             return new StandardValuesCollection(layers == null ? new Layer[0] : new List<Layer>(layers).ToArray());
         }
 
-        /// <summary>The collection of the layer the property holds now.</summary>
+        /// <summary>
+        /// The collection of the layer the property holds now; when it holds none (a placed
+        /// symbol's), that of the first layer in the drawing of the object or of the wrapper's.
+        /// </summary>
         internal static LayerCollection GetLayers(ITypeDescriptorContext context)
         {
             if (context == null || context.PropertyDescriptor == null || context.Instance == null)
@@ -64,6 +68,12 @@ namespace Renvizo.Drawing.Design
             }
             object instance = context.Instance is object[] ? ((object[])context.Instance)[0] : context.Instance;
             Layer layer = context.PropertyDescriptor.GetValue(instance) as Layer;
+            DrawObject drawObject = (instance as DrawObject) ?? (TypeDescriptionProviderHelper.FindOriginal(instance) as DrawObject);
+            while (layer == null && drawObject != null)
+            {
+                Viewer.VisitDrawObjectTree(new[] { drawObject }, child => layer = layer ?? child.Layer);
+                drawObject = drawObject.Parent;
+            }
             return layer == null ? null : layer.Collection;
         }
     }

@@ -38,7 +38,7 @@ namespace Renvizo.Drawing.Design
             get { return this.OriginalObject.Count; }
         }
 
-        [Category("Attributes")]
+        [Category("General Information")]
         [TypeConverter(typeof(AttributeCollectionConverter))]
         [SuppressPropertyValueChangedCommand(true)]
         public AttributeCollectionEditableWrapper Attributes { get; private set; }

@@ -400,11 +400,16 @@ namespace Renvizo.Audio.Design.Tests
             using (Host host = new Host())
             {
                 var properties = TypeDescriptor.GetProperties(host.Viewer);
-                var grid = (WrappedAudioViewer.WrappedGrid)properties["Grid"].GetValue(host.Viewer);
-                grid.Increment.X = 20;
+                var grid = PropertyGridTests.Show(host);
+                grid.SelectedObject = host.Viewer;
+                PropertyGridTests.Edit(grid, PropertyGridTests.Find(grid, "(Name)"), "Rack");
+                Assert.True(host.Viewer.CommandManager.Undo());
+                Assert.Equal("Test", host.View.Title);
+                PropertyGridTests.Edit(grid, PropertyGridTests.Find(grid, "Size").GridItems["X"], 20f);
                 Assert.Equal(new PointF(20, 50), host.View.Grid.Increment);
                 host.Viewer.CommandManager.Undo();
                 Assert.Equal(new PointF(50, 50), host.View.Grid.Increment);
+                Assert.Equal(0, host.Viewer.CommandManager.UndoCount);
 
                 string[] names = { "CableBridgingEnabled", "CableBridgeDiameter", "BridgeDirection", "CableBridgeBridgeDistance", "BridgeOrientation", "BridgeStyle" };
                 object[] values = { true, 40F, Bridged.BridgeDirection.Vertical, 80F, Bridged.BridgeOrientation.AboveOrRight, Bridged.BridgeStyle.Bridge };

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Renvizo.Drawing;
+using Renvizo.Drawing.Design;
 using Renvizo.Project;
 using Renvizo.Project.Design;
 using Xunit;
@@ -25,10 +26,11 @@ namespace Renvizo.Audio.Design.Tests
             using (Host host = new Host())
             {
                 ProductInstanceDrawObjectCollection symbol = this.AddSymbol(host);
+                symbol.Layer = null;
+                host.AddLine(0, 0, 100, 0);
                 PropertyGrid grid = Show(host, symbol);
 
                 Assert.Equal("Amp 1", Find(grid, "(Name)").Value);
-                Assert.Same(host.Layer, Find(grid, "Layer").Value);
                 Assert.Equal("Power amplifier", Find(grid, "Description").Value);
                 Assert.Equal("PA-2", Find(grid, "Model Number").Value);
                 Assert.Equal("Acme", Find(grid, "Manufacturer").Value);
@@ -37,6 +39,18 @@ namespace Renvizo.Audio.Design.Tests
                 Assert.Equal("Amp 2", symbol.ProductInstance.Name);
                 Assert.True(host.Viewer.CommandManager.Undo());
                 Assert.Equal("Amp 1", symbol.ProductInstance.Name);
+
+                // The symbol holds no layer, yet its row offers the view's; then the row Mono focuses silently.
+                GridItem layer = Find(grid, "Layer");
+                grid.SelectedGridItem = layer;
+                Assert.True((bool)layer.GetType().GetMethod("EditValue").Invoke(layer, new object[] { new AddingEditorService() }));
+                Assert.Same(host.Layer, symbol.Layer);
+                Application.RaiseIdle(EventArgs.Empty);
+                Edit(grid, Find(grid, "Handle Behavior"), HandleBehaviorKind.Size);
+                Assert.True(host.Viewer.CommandManager.Undo());
+                Assert.False(symbol.IsSizingEnabled);
+                Assert.True(host.Viewer.CommandManager.Undo());
+                Assert.Null(symbol.Layer);
             }
         }
 
@@ -56,8 +70,11 @@ namespace Renvizo.Audio.Design.Tests
                 Assert.Equal("4 ohm", attributes["Attribute1"].Value);
                 Assert.Equal(new[] { symbol.ProductInstance }, changed);
                 Assert.Equal(1, host.Viewer.CommandManager.UndoCount);
+                Application.RaiseIdle(EventArgs.Empty);
                 Assert.True(host.Viewer.CommandManager.Undo());
                 Assert.Equal("8 ohm", attributes["Attribute1"].Value);
+                Application.RaiseIdle(EventArgs.Empty);
+                Assert.Equal("8 ohm", Find(grid, "Attribute1").Value);
             }
         }
 
@@ -68,12 +85,23 @@ namespace Renvizo.Audio.Design.Tests
             {
                 ProductInstanceDrawObjectCollection symbol = this.AddSymbol(host);
                 PropertyGrid grid = Show(host);
+                grid.Selection = host.View.Selection;
                 grid.SelectedObject = new WrappedProductInstanceDrawObject(symbol, this.service) { FlattenAttributes = true };
+                Application.RaiseIdle(EventArgs.Empty);
 
                 GridItem attribute = Find(grid, "Attribute1");
                 Assert.Equal("8 ohm", attribute.Value);
                 Assert.Equal(GridItemType.Category, attribute.Parent.GridItemType);
                 Assert.Null(Find(grid, "Attributes"));
+
+                // Edited, undone and edited again, the row undoes to the value the undo restored.
+                for (int i = 0; i < 2; i++)
+                {
+                    Edit(grid, Find(grid, "Handle Behavior"), HandleBehaviorKind.Size);
+                    host.Viewer.CommandManager.Undo();
+                    Application.RaiseIdle(EventArgs.Empty);
+                }
+                Assert.False(symbol.IsSizingEnabled);
             }
         }
 
@@ -146,14 +174,38 @@ namespace Renvizo.Audio.Design.Tests
                 Assert.True((bool)item.GetType().GetMethod("EditValue").Invoke(item, new object[] { new AddingEditorService() }));
 
                 AttributeCollection attributes = this.service.GetInstanceAttributes(symbol.ProductInstance.Guid);
-                Assert.Equal(new[] { "Attribute1", "Attribute2" }, attributes.Select(attribute => attribute.Name));
+                Assert.Equal(new[] { "Attribute1", "Attribute2", "Attribute3" }, attributes.Select(attribute => attribute.Name));
                 Assert.Equal(1, host.Viewer.CommandManager.UndoCount);
                 Assert.True(host.Viewer.CommandManager.Undo());
+                Assert.Equal(new[] { "Attribute1" }, attributes.Select(attribute => attribute.Name));
+
+                // The next edit after the undo writes back no undone attribute.
+                Application.RaiseIdle(EventArgs.Empty);
+                Edit(grid, Find(grid, "Attribute1"), "4 ohm");
                 Assert.Equal(new[] { "Attribute1" }, attributes.Select(attribute => attribute.Name));
             }
         }
 
-        private static PropertyGrid Show(Host host, params DrawObject[] selected)
+        [Fact]
+        public void AttributesOfAGroupAndOfACableShowAsRowsAndAnEditIsOneUndoableStep()
+        {
+            foreach (DrawObjectCollection drawObject in new[] { new DrawObjectCollection(), new Cable() })
+            {
+                using (Host host = new Host())
+                {
+                    drawObject.ExtraDataCollection.Add(new Attribute("Channels", "8"));
+                    host.View.DrawObjects.Add(drawObject);
+                    PropertyGrid grid = Show(host, drawObject);
+                    Edit(grid, Find(grid, "Channels"), "24");
+                    Assert.Equal("24", drawObject.ExtraDataCollection["Channels"].Value);
+                    Assert.True(host.Viewer.CommandManager.Undo());
+                    Assert.Equal("8", drawObject.ExtraDataCollection["Channels"].Value);
+                    Assert.Equal(0, host.Viewer.CommandManager.UndoCount);
+                }
+            }
+        }
+
+        internal static PropertyGrid Show(Host host, params DrawObject[] selected)
         {
             PropertyGrid grid = new PropertyGrid() { Dock = DockStyle.Right };
             host.Form.Controls.Add(grid);
@@ -167,7 +219,7 @@ namespace Renvizo.Audio.Design.Tests
             return grid;
         }
 
-        private static GridItem Find(PropertyGrid grid, string label)
+        internal static GridItem Find(PropertyGrid grid, string label)
         {
             GridItem root = grid.SelectedGridItem;
             while (root.Parent != null)
@@ -190,7 +242,7 @@ namespace Renvizo.Audio.Design.Tests
         }
 
         /// <summary>Focuses a row and sets its value as Mono's grid does when the user types one.</summary>
-        private static void Edit(PropertyGrid grid, GridItem item, object value)
+        internal static void Edit(PropertyGrid grid, GridItem item, object value)
         {
             grid.SelectedGridItem = item;
             item.GetType().GetMethod("SetValue", new[] { typeof(object), typeof(string).MakeByRefType() }).Invoke(item, new object[] { value, null });
@@ -219,7 +271,7 @@ namespace Renvizo.Audio.Design.Tests
             }
         }
 
-        /// <summary>Plays the user of the collection editor's dialog: Add, then OK.</summary>
+        /// <summary>Plays the user of an editor: in a dialog Add twice, then OK; in a drop-down picks Front View.</summary>
         private class AddingEditorService : IWindowsFormsEditorService
         {
             public void CloseDropDown()
@@ -228,10 +280,12 @@ namespace Renvizo.Audio.Design.Tests
 
             public void DropDownControl(Control control)
             {
+                ((ListBox)control).SelectedIndex = ((ListBox)control).FindStringExact("Front View");
             }
 
             public DialogResult ShowDialog(Form dialog)
             {
+                Click(dialog, "Add");
                 Click(dialog, "Add");
                 Click(dialog, "OK");
                 return DialogResult.OK;
