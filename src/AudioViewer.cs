@@ -1791,8 +1791,17 @@ namespace Renvizo.Audio.Design
             if (!AudioView.Changing(temp)) return;
 
             // Inside a transaction (Delete) the removal is recorded with it, so one Undo restores it.
-            RemoveDrawObjects removal = new RemoveDrawObjects(this, temp);
-            if (CommandManager.InTransaction) CommandManager.Do(removal); else removal.Do();
+            if (CommandManager.InTransaction)
+            {
+                CommandManager.Do(new RemoveDrawObjects(this, temp));
+            }
+            else
+            {
+                foreach (DrawObject drawObject in temp)
+                {
+                    AudioView.DrawObjects.Remove(drawObject);
+                }
+            }
             AudioView.Changed(temp);
         }
 
