@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -740,7 +741,7 @@ namespace Renvizo.Audio.Design
         bool MoveToFront(UICommand command, object[] args)
         {
             TransactionCommand transactor = CommandManager.BeginTransaction("Move To Front");
-            foreach (DrawObject drawObject in AudioView.Selection)
+            foreach (DrawObject drawObject in AudioView.DrawObjects.Children.Where(AudioView.Selection.Contains))
                 CommandManager.Add(new ChangeOrderCommand(AudioView.DrawObjects, drawObject, AudioView.DrawObjects.Count - 1));
 
 			transactor.Commit();
@@ -751,7 +752,7 @@ namespace Renvizo.Audio.Design
         bool MoveToBack(UICommand command, object[] args)
         {
             TransactionCommand transactor = CommandManager.BeginTransaction("Move To Back");
-            foreach (DrawObject drawObject in AudioView.Selection)
+            foreach (DrawObject drawObject in AudioView.DrawObjects.Children.Where(AudioView.Selection.Contains).Reverse())
                 CommandManager.Add(new ChangeOrderCommand(AudioView.DrawObjects, drawObject, 0));
 
 			transactor.Commit();
@@ -762,10 +763,12 @@ namespace Renvizo.Audio.Design
         bool MoveForward(UICommand command, object[] args)
         {
             TransactionCommand transactor = CommandManager.BeginTransaction("Move Forward");
-            foreach (DrawObject drawObject in AudioView.Selection)
+            // Walked from the front, each object stops behind those in front of it that could not move.
+            int limit = AudioView.DrawObjects.Children.Count - 1;
+            foreach (DrawObject drawObject in AudioView.DrawObjects.Children.Where(AudioView.Selection.Contains).Reverse())
                 CommandManager.Add(new ChangeOrderCommand(AudioView.DrawObjects,
                     drawObject,
-                    Math.Min(AudioView.DrawObjects.Children.IndexOf(drawObject) + 1, AudioView.DrawObjects.Children.Count-1)));
+                    Math.Min(AudioView.DrawObjects.Children.IndexOf(drawObject) + 1, limit--)));
 
 			transactor.Commit();
             transactor.Do();
@@ -775,10 +778,12 @@ namespace Renvizo.Audio.Design
         bool MoveBack(UICommand command, object[] args)
         {
             TransactionCommand transactor = CommandManager.BeginTransaction("Move Back");
-            foreach (DrawObject drawObject in AudioView.Selection)
+            // Walked from the back, each object stops in front of those behind it that could not move.
+            int limit = 0;
+            foreach (DrawObject drawObject in AudioView.DrawObjects.Children.Where(AudioView.Selection.Contains))
                 CommandManager.Add(new ChangeOrderCommand(AudioView.DrawObjects,
                     drawObject,
-                    Math.Max(AudioView.DrawObjects.Children.IndexOf(drawObject) - 1, 0)));
+                    Math.Max(AudioView.DrawObjects.Children.IndexOf(drawObject) - 1, limit++)));
 
 			transactor.Commit();
             transactor.Do();

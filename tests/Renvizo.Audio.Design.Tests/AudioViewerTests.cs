@@ -313,6 +313,12 @@ namespace Renvizo.Audio.Design.Tests
                 Assert.Equal(new DrawObject[] { a, b, d, c, e }, host.View.DrawObjects);
                 host.Viewer.CommandManager.Undo();
                 Assert.Equal(new DrawObject[] { b, a, c, d, e }, host.View.DrawObjects);
+                // Adjacent b and a each move one place; d cannot pass e at the front.
+                Select(host, b, a, d, e);
+                host.Viewer.ExecuteCommand("MoveForward");
+                Assert.Equal(new DrawObject[] { c, b, a, d, e }, host.View.DrawObjects);
+                host.Viewer.CommandManager.Undo();
+                Assert.Equal(new DrawObject[] { b, a, c, d, e }, host.View.DrawObjects);
             }
         }
 

@@ -166,7 +166,7 @@ namespace Renvizo.Audio.Design.Tests
                 Line third = host.AddLine(0, 20, 10, 20);
                 host.View.Selection.DrawObjects = new DrawObject[] { second, third };
                 Assert.True(host.Viewer.ExecuteCommand("MoveToBack"));
-                Assert.Equal(new DrawObject[] { third, second, first }, host.View.DrawObjects.Children);
+                Assert.Equal(new DrawObject[] { second, third, first }, host.View.DrawObjects.Children);
                 Assert.True(host.Viewer.CommandManager.Undo());
                 Assert.Equal(new DrawObject[] { first, second, third }, host.View.DrawObjects.Children);
             }
