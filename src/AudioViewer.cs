@@ -1651,6 +1651,7 @@ namespace Renvizo.Audio.Design
             {
                 MessageBox.Show(this, "An error occurred trying to display the document:\n\n" + exc.Message, "Print Preview Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
+            printPreviewDialog.Dispose();
             return true;
         }
 

@@ -94,6 +94,7 @@ namespace Renvizo.Audio.Design
                         if (this.view != null)
                         {
                             this.view.OnChanged -= new EventHandler<ChangedEventArgs>(View_OnChanged);
+                            this.view.DrawingUnitsChanged -= new EventHandler(View_DrawingUnitsChanged);
                             this.view = null;
                         }
                     }
@@ -488,10 +489,10 @@ namespace Renvizo.Audio.Design
             PropertyDescriptor pd = gi.PropertyDescriptor;
 
 			// Edits are recorded only if the view accepts Changing for the selection. With no
-			// viewer they are always recorded.
-			if (this.Viewer == null || (this.Viewer != null && this.Viewer.View.Changing(this.Viewer.View.Selection)))
+			// viewer, or a viewer with no view, they are always recorded.
+			if (this.Viewer == null || this.Viewer.View == null || this.Viewer.View.Changing(this.Viewer.View.Selection))
 			{
-				if (this.Viewer != null)
+				if (this.Viewer != null && this.Viewer.View != null)
 				{
 					// Redraw before selection changes
 					this.Viewer.Invalidate(this.currentSelectionRectangle);
@@ -552,7 +553,7 @@ namespace Renvizo.Audio.Design
 						tc.Commit();
 				}
 
-				if (this.Viewer != null)
+				if (this.Viewer != null && this.Viewer.View != null)
 				{
 					this.Viewer.View.Changed(this.Viewer.View.Selection);
 				}

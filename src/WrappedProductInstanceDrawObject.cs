@@ -21,7 +21,7 @@ namespace Renvizo.Audio.Design
 
 		/// <summary>
 		/// Only this constructor sets ProductInstanceDrawObjectCollection. Without it, Layer reads
-		/// as null and HandleBehavior throws on a null collection.
+		/// as null and HandleBehavior as Move, and neither can be set.
 		/// </summary>
 		public WrappedProductInstanceDrawObject(ProductInstanceDrawObjectCollection pidoc, IProjectService provider)
             : this(pidoc.ProductInstance, provider, false)
@@ -178,11 +178,11 @@ namespace Renvizo.Audio.Design
         [Description("Determines whether dragging will resize or move the symbol.")]
         public HandleBehaviorKind HandleBehavior
         {
-            // Sizing enabled maps to Size and anything else to Move. Unlike Layer, this needs
-            // ProductInstanceDrawObjectCollection to be set.
+            // Sizing enabled maps to Size and anything else to Move. As with Layer, a wrapper
+            // with no ProductInstanceDrawObjectCollection ignores writes.
             get 
 			{ 
-                if (!this.ProductInstanceDrawObjectCollection.IsSizingEnabled)
+                if (this.ProductInstanceDrawObjectCollection == null || !this.ProductInstanceDrawObjectCollection.IsSizingEnabled)
                     return HandleBehaviorKind.Move; 
 
                 return HandleBehaviorKind.Size; 
@@ -190,7 +190,8 @@ namespace Renvizo.Audio.Design
             
 			set
             {
-                this.ProductInstanceDrawObjectCollection.SetSizingEnabled(value == HandleBehaviorKind.Size);
+                if (this.ProductInstanceDrawObjectCollection != null)
+                    this.ProductInstanceDrawObjectCollection.SetSizingEnabled(value == HandleBehaviorKind.Size);
             }
         }
 

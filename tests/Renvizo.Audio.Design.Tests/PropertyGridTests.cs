@@ -102,6 +102,10 @@ namespace Renvizo.Audio.Design.Tests
                     Application.RaiseIdle(EventArgs.Empty);
                 }
                 Assert.False(symbol.IsSizingEnabled);
+
+                // A wrapper of the bare instance has no symbol to size.
+                grid.SelectedObject = new WrappedProductInstanceDrawObject(symbol.ProductInstance, this.service);
+                Assert.Equal(HandleBehaviorKind.Move, Find(grid, "Handle Behavior").Value);
             }
         }
 
@@ -129,6 +133,12 @@ namespace Renvizo.Audio.Design.Tests
                 host.View.OnChanging += (sender, e) => e.ContinueChanging = false;
                 Edit(grid, Find(grid, "Line Width"), 7f);
                 Assert.Equal(0, host.Viewer.CommandManager.UndoCount);
+
+                // A viewer with no view yet vetoes nothing.
+                grid.Viewer = new AudioViewer();
+                grid.SelectedObject = first;
+                Edit(grid, Find(grid, "Line Width"), 9f);
+                Assert.Equal(1, host.Viewer.CommandManager.UndoCount);
             }
         }
 
