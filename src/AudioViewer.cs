@@ -31,7 +31,7 @@ namespace Renvizo.Audio.Design
         private Renvizo.Drawing.Design.ISnap snapToGrid;
         private Renvizo.Drawing.Design.ISnap snapToPath;
         private Renvizo.Drawing.Design.ISnap snapToOrthogonal;
-        private Renvizo.Drawing.Design.ISnap snapToGuildelines;
+        private Renvizo.Drawing.Design.ISnap snapToGuidelines;
 
         public const string SourceEnvironmentClipboardFormat = @"Renvizo:SourceEnvironment";
         public const string RearSource = @"Rear";
@@ -223,9 +223,9 @@ namespace Renvizo.Audio.Design
             snapToGrid.Enabled = false;
             this.Snaps.Add(snapToGrid);
 
-            snapToGuildelines = new SnapToGuidelines();
-            snapToGuildelines.Enabled = false;
-            this.Snaps.Add(snapToGuildelines);
+            snapToGuidelines = new SnapToGuidelines();
+            snapToGuidelines.Enabled = false;
+            this.Snaps.Add(snapToGuidelines);
 
             snapToPath = new SnapToPath();
             snapToPath.Enabled = false;
@@ -476,7 +476,7 @@ namespace Renvizo.Audio.Design
                     return state;
 
                 case "SnapToGuidelines":
-                    state.Checked = this.snapToGuildelines.Enabled;
+                    state.Checked = this.snapToGuidelines.Enabled;
                     return state;
 
                 case "EditCut":
@@ -1297,7 +1297,7 @@ namespace Renvizo.Audio.Design
 
         bool SnapToGuidelines(UICommand command, object[] args)
         {
-            snapToGuildelines.Enabled = !snapToGuildelines.Enabled;
+            snapToGuidelines.Enabled = !snapToGuidelines.Enabled;
             return true;
         }
 
