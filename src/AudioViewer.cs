@@ -1885,8 +1885,8 @@ namespace Renvizo.Audio.Design
                     symbol = new DrawingView();
                     try
                     {
-                        Renvizo.Sdps01.Import export = new Renvizo.Sdps01.Import(mode);
-                        export.LoadFromStream(symbol, new MemoryStream(buffer));
+                        Renvizo.Sdps01.Import import = new Renvizo.Sdps01.Import(mode);
+                        import.LoadFromStream(symbol, new MemoryStream(buffer));
 
                         // An import that produces no objects is treated as a failure, so the
                         // LoadDrawing2 fallback gets a chance to fill the symbol.
