@@ -57,8 +57,6 @@ namespace Renvizo.Audio.Design
         private const string m_No = "No";
         private const float RackUnit = 444.5f;
 
-        private SymbolTextHeightMode _SymbolTextHeightMode;
-
         public AudioViewer()
         {
             InitializeComponent();
@@ -1682,8 +1680,7 @@ namespace Renvizo.Audio.Design
                 {
                     // The centre of the client area is mapped to world space, and the new
                     // symbol's centre is moved there.
-                    Point point = new Point(ClientSize.Width / 2, ClientSize.Height / 2);
-                    PointF pointF = new PointF(point.X, point.Y);
+                    PointF pointF = new PointF(ClientSize.Width / 2, ClientSize.Height / 2);
                     pointF = Utils.TransformPoint(DeviceToWorld, pointF);
 
                     PointF center = new PointF(newProductInstanceDrawObject.BoundingRectangle.Left + newProductInstanceDrawObject.BoundingRectangle.Width / 2, newProductInstanceDrawObject.BoundingRectangle.Top + newProductInstanceDrawObject.BoundingRectangle.Height / 2);
@@ -1694,8 +1691,8 @@ namespace Renvizo.Audio.Design
                     // Casting to int truncates toward zero, so the shift snaps to a whole number
                     // of grid steps. With a step of 10, a shift of 27 becomes 20 and a shift of
                     // -27 becomes -20.
-                    center.X = (float)(((int)(center.X / increment.X)) * increment.X);
-                    center.Y = (float)(((int)(center.Y / increment.Y)) * increment.Y);
+                    center.X = ((int)(center.X / increment.X)) * increment.X;
+                    center.Y = ((int)(center.Y / increment.Y)) * increment.Y;
 
                     newProductInstanceDrawObject.Translate(center.X, center.Y);
                 }
@@ -2567,13 +2564,11 @@ namespace Renvizo.Audio.Design
                 // Reading the mode also writes the default "Classic" attribute when it is missing,
                 // since setDefault defaults to true. A getter can therefore mark the drawing
                 // changed.
-                _SymbolTextHeightMode = AudioViewer.ConvertSymbolTextHeightMode((string)this.GetRootDrawObjectAttribute("_NewSymbolTextHeightMode", "Classic"));
-                return _SymbolTextHeightMode;
+                return AudioViewer.ConvertSymbolTextHeightMode((string)this.GetRootDrawObjectAttribute("_NewSymbolTextHeightMode", "Classic"));
             }
             set
             {
-                _SymbolTextHeightMode = value;
-                this.SetRootDrawObjectAttribute("_NewSymbolTextHeightMode", AudioViewer.ConvertSymbolTextHeightMode(_SymbolTextHeightMode));
+                this.SetRootDrawObjectAttribute("_NewSymbolTextHeightMode", AudioViewer.ConvertSymbolTextHeightMode(value));
             }
         }
 

@@ -515,7 +515,7 @@ namespace Renvizo.Audio.Design
 		{
 			// Counts only the top-level items in the root collection; TotalCount below counts
 			// every nested item.
-			get { return this.OriginalObject != null && this.OriginalObject.AudioView != null && (this.OriginalObject.AudioView).DrawObjects != null ? (this.OriginalObject.AudioView).DrawObjects.Count : 0; }
+			get { return this.OriginalObject != null && this.OriginalObject.AudioView != null && this.OriginalObject.AudioView.DrawObjects != null ? this.OriginalObject.AudioView.DrawObjects.Count : 0; }
 		}
 
 		/// <summary>Gets the number of drawing entities in the drawing.</summary>

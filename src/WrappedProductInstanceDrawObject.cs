@@ -281,7 +281,6 @@ namespace Renvizo.Audio.Design
 			PropertyDescriptor[] basePDs = new PropertyDescriptor[pdc.Count];
 			pdc.CopyTo(basePDs, 0);
 			List<PropertyDescriptor> pdl = new List<PropertyDescriptor>(basePDs);
-			basePDs = null;
 
 			if (this.FlattenAttributes)
 			{
