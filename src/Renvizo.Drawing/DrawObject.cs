@@ -183,9 +183,9 @@ namespace Renvizo.Drawing
         /// <summary>Paints the object; worldToDevice maps world space to the graphics surface.</summary>
         public virtual void Draw(Graphics graphics, Matrix2d worldToDevice, bool monochrome)
         {
-            Matrix2d device = this.ModelToWorld;
-            device.Multiply(worldToDevice, MatrixOrder.Append);
-            using (Matrix transform = device.ToMatrix())
+            Matrix2d modelToDevice = this.ModelToWorld;
+            modelToDevice.Multiply(worldToDevice, MatrixOrder.Append);
+            using (Matrix transform = modelToDevice.ToMatrix())
             {
                 GraphicsState state = graphics.Save();
                 graphics.Transform = transform;

@@ -37,10 +37,10 @@ namespace Renvizo.Sdps01
             Layer layer = null;
             DrawObject last = null;
             bool header = false;
-            int number = 0;
+            int lineNumber = 0;
             for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
             {
-                number++;
+                lineNumber++;
                 line = line.Trim();
                 if (line.Length == 0 || line.StartsWith("#", StringComparison.Ordinal))
                 {
@@ -68,32 +68,32 @@ namespace Renvizo.Sdps01
                         ExtraData.SetRootDrawObjectAttribute(drawing.DrawObjects, attribute[0], attribute.Length > 1 ? attribute[1].Trim() : string.Empty);
                         break;
                     case "line":
-                        shape = new Line() { StartPoint = Point(words, 1, number), EndPoint = Point(words, 3, number) };
+                        shape = new Line() { StartPoint = Point(words, 1, lineNumber), EndPoint = Point(words, 3, lineNumber) };
                         break;
                     case "rect":
-                        shape = new RectangleDrawObject() { Rectangle = new RectangleF(Point(words, 1, number), new SizeF(Point(words, 3, number))) };
+                        shape = new RectangleDrawObject() { Rectangle = new RectangleF(Point(words, 1, lineNumber), new SizeF(Point(words, 3, lineNumber))) };
                         break;
                     case "text":
                         if (words.Length < 5)
                         {
-                            throw new FormatException("Line " + number + ": text needs a position, a height and words.");
+                            throw new FormatException("Line " + lineNumber + ": text needs a position, a height and words.");
                         }
                         shape = new TextDrawObject()
                         {
-                            Position = Point(words, 1, number),
-                            Height = this.ConvertHeight(Number(words, 3, number)),
+                            Position = Point(words, 1, lineNumber),
+                            Height = this.ConvertHeight(Number(words, 3, lineNumber)),
                             Text = string.Join(" ", words, 4, words.Length - 4)
                         };
                         break;
                     case "point":
                         if (last == null)
                         {
-                            throw new FormatException("Line " + number + ": a point needs a shape before it.");
+                            throw new FormatException("Line " + lineNumber + ": a point needs a shape before it.");
                         }
-                        last.AddConnectionPoint(Point(words, 1, number));
+                        last.AddConnectionPoint(Point(words, 1, lineNumber));
                         break;
                     default:
-                        throw new FormatException("Line " + number + ": unknown item '" + words[0] + "'.");
+                        throw new FormatException("Line " + lineNumber + ": unknown item '" + words[0] + "'.");
                 }
                 if (shape != null)
                 {
@@ -121,17 +121,17 @@ namespace Renvizo.Sdps01
             }
         }
 
-        private static PointF Point(string[] words, int index, int number)
+        private static PointF Point(string[] words, int index, int lineNumber)
         {
-            return new PointF(Number(words, index, number), Number(words, index + 1, number));
+            return new PointF(Number(words, index, lineNumber), Number(words, index + 1, lineNumber));
         }
 
-        private static float Number(string[] words, int index, int number)
+        private static float Number(string[] words, int index, int lineNumber)
         {
             float value;
             if (index >= words.Length || !float.TryParse(words[index], NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
-                throw new FormatException("Line " + number + ": a number is missing or wrong.");
+                throw new FormatException("Line " + lineNumber + ": a number is missing or wrong.");
             }
             return value;
         }

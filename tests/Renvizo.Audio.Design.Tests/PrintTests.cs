@@ -38,8 +38,8 @@ namespace Renvizo.Audio.Design.Tests
                     pdf = Directory.GetFiles(PdfFolder, "*.pdf").Except(before).FirstOrDefault(file => new FileInfo(file).Length > 0);
                 }
                 Assert.NotNull(pdf);
-                Process text = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
-                Assert.Contains("Printed", text.StandardOutput.ReadToEnd());
+                Process pdfToText = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
+                Assert.Contains("Printed", pdfToText.StandardOutput.ReadToEnd());
             }
         }
 
