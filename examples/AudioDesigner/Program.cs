@@ -29,17 +29,17 @@ namespace AudioDesigner
             Product rack = new Product(new Guid("6a1f0c7e-1c8e-4d53-9d1b-2f64f51a0001"), "Rack enclosure, 2U", "RK-2", "Renvizo Examples");
             Product amplifier = new Product(new Guid("6a1f0c7e-1c8e-4d53-9d1b-2f64f51a0002"), "Power amplifier", "PA-400", "Renvizo Examples");
             Product panel = new Product(new Guid("6a1f0c7e-1c8e-4d53-9d1b-2f64f51a0003"), "Blank panel", "BP-1", "Renvizo Examples");
-            ProductProvider products = new ProductProvider();
-            products.Add(rack, "rack.sdps01");
-            products.Add(amplifier, "amplifier.sdps01");
-            products.Add(panel, "panel.sdps01");
+            ProductProvider productProvider = new ProductProvider();
+            productProvider.Add(rack, "rack.sdps01");
+            productProvider.Add(amplifier, "amplifier.sdps01");
+            productProvider.Add(panel, "panel.sdps01");
 
             AudioView view = new AudioView() { Title = "Example rack", Environment = new Renvizo.Project.Environment(Guid.NewGuid(), "Rack elevation") };
             view.CurrentLayer = view.Layers.Add("Front View");
             ProductInstanceCollection productInstances = new ProductInstanceCollection();
 
             Form form = new Form() { Text = "Audio Designer", Width = 1100, Height = 750 };
-            AudioViewer viewer = new AudioViewer() { Dock = DockStyle.Fill, AudioView = view, ProductProvider = products, ProductInstances = productInstances };
+            AudioViewer viewer = new AudioViewer() { Dock = DockStyle.Fill, AudioView = view, ProductProvider = productProvider, ProductInstances = productInstances };
             PropertyGrid grid = new PropertyGrid() { Dock = DockStyle.Right, Width = 320, Viewer = viewer };
             view.Selection.SelectionChanged += delegate { grid.Selection = view.Selection; };
             viewer.OnConfigure += delegate(object sender, Renvizo.Drawing.Design.ConfigureEventArgs e) { grid.Selection = e.Selection; };
@@ -72,9 +72,8 @@ namespace AudioDesigner
             commands.DropDownOpening += delegate
             {
                 commands.DropDownItems.Clear();
-                foreach (string name in viewer.Commands.Names)
+                foreach (string command in viewer.Commands.Names)
                 {
-                    string command = name;
                     // These two toggles wait for tools that a caller adds to viewer.Tools; the example adds none.
                     if ((command == "ConnectionTool" || command == "PrintAreaSelectionSet") && !viewer.Tools.ContainsKey(command))
                     {
