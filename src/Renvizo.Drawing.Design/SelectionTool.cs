@@ -80,8 +80,8 @@ namespace Renvizo.Drawing.Design
         {
             if (this.dragging)
             {
-                DrawObject moving = viewer.View.Selection.Count == 1 ? viewer.View.Selection[0] : null;
-                this.current = this.moving ? this.Snap(viewer, moving, this.start, e.Location) : ToWorld(viewer, e.Location);
+                DrawObject movingDrawObject = viewer.View.Selection.Count == 1 ? viewer.View.Selection[0] : null;
+                this.current = this.moving ? this.Snap(viewer, movingDrawObject, this.start, e.Location) : ToWorld(viewer, e.Location);
                 viewer.Invalidate();
             }
         }
