@@ -871,10 +871,10 @@ namespace Renvizo.Audio.Design
         public void Copy()
         {
             base.Copy();
-            if (Clipboard.ContainsData("Renvizo.ISerialized"))
+            if (Clipboard.ContainsData(ClipboardFormat))
             {
-                object data = Clipboard.GetData("Renvizo.ISerialized");
-                DataObject newData = new DataObject("Renvizo.ISerialized", data);
+                object data = Clipboard.GetData(ClipboardFormat);
+                DataObject newData = new DataObject(ClipboardFormat, data);
                 if (newData != null)
                 {
                     // The view side is tagged on the clipboard so a paste into the opposite face
